@@ -24,13 +24,13 @@ public class FrozenDispatcherWatchdogTests : ILogEventSink
             () => DateTimeOffset.UtcNow.AddSeconds(-100),
             () => { pumps.Add(new TaskCompletionSource()); return pumps[^1].Task; });
 
-        watchdog.TickForTests();
+        watchdog.Tick();
         Assert.Single(pumps);
-        watchdog.TickForTests();
+        watchdog.Tick();
         Assert.Single(pumps);
 
         pumps[0].SetException(new InvalidOperationException("frozen"));
-        Assert.True(SpinWait.SpinUntil(() => { watchdog.TickForTests(); return pumps.Count == 2; },
+        Assert.True(SpinWait.SpinUntil(() => { watchdog.Tick(); return pumps.Count == 2; },
             TimeSpan.FromSeconds(5)));
         Assert.IsType<InvalidOperationException>(Assert.Single(_warnings).Exception);
     }
@@ -42,7 +42,7 @@ public class FrozenDispatcherWatchdogTests : ILogEventSink
         using var watchdog = RealFrozenDispatcherWatchdogFactory.Instance.Create(
             () => DateTimeOffset.UtcNow.AddSeconds(-80), () => { pumped = true; return Task.CompletedTask; });
 
-        watchdog.TickForTests();
+        watchdog.Tick();
         Assert.False(pumped);
     }
 }

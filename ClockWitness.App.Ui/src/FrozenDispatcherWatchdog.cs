@@ -24,11 +24,11 @@ public sealed class FrozenDispatcherWatchdog : IDisposable
     {
         // A second Start keeps the first timer.
         if (_timer is not null) return;
-        _timer = new Timer(_ => TickForTests(), null,
+        _timer = new Timer(_ => Tick(), null,
             _period ?? TimeSpan.FromSeconds(60), _period ?? TimeSpan.FromSeconds(60));
     }
 
-    internal void TickForTests()
+    internal void Tick()
     {
         // Pumps only once the last beat is at least the threshold old, e.g. a beat 100s ago
         // against the 90s default.
